@@ -105,6 +105,22 @@ namespace Microsoft.ANN.SPTAGManaged
             return (sbyte*)pointer.ToPointer();
         }
 
+        private unsafe void ReleaseInstance()
+        {
+            std.VectorIndexPointer* instance = m_Instance;
+            if (instance != null)
+            {
+                NativeModule.DeleteVectorIndexPointer(instance, 1u);
+                m_Instance = null;
+            }
+            GC.KeepAlive(this);
+        }
+
+        private void ReleaseInstanceOnFinalize()
+        {
+            ReleaseInstance();
+        }
+
         ~NativeObjectBase()
         {
             Dispose(false);
