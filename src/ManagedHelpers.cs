@@ -23,11 +23,10 @@ namespace Microsoft.ANN.SPTAGManaged
 
         private unsafe void ReleaseInstance()
         {
-            SPTAG.BasicResult* instance = m_Instance;
             // Nulling the pointer after deletion makes a repeated release a no-op.
-            if (instance != null)
+            if (m_Instance != null)
             {
-                NativeModule.DeleteBasicResult(instance, 1u);
+                NativeModule.DeleteBasicResult(m_Instance, 1u);
                 m_Instance = null;
             }
             // Keeps this wrapper reachable until the native delete returns, so its finalizer
@@ -37,10 +36,9 @@ namespace Microsoft.ANN.SPTAGManaged
 
         private unsafe void ReleaseInstanceOnFinalize()
         {
-            SPTAG.BasicResult* instance = m_Instance;
-            if (instance != null)
+            if (m_Instance != null)
             {
-                NativeModule.DeleteBasicResult(instance, 1u);
+                NativeModule.DeleteBasicResult(m_Instance, 1u);
                 m_Instance = null;
             }
             GC.KeepAlive(this);
@@ -101,16 +99,14 @@ namespace Microsoft.ANN.SPTAGManaged
         {
             // The ANSI copy is unmanaged memory the caller owns and frees with
             // Marshal.FreeHGlobal; a null string yields a null pointer.
-            IntPtr pointer = Marshal.StringToHGlobalAnsi(@string);
-            return (sbyte*)pointer.ToPointer();
+            return (sbyte*)Marshal.StringToHGlobalAnsi(@string);
         }
 
         private unsafe void ReleaseInstance()
         {
-            std.VectorIndexPointer* instance = m_Instance;
-            if (instance != null)
+            if (m_Instance != null)
             {
-                NativeModule.DeleteVectorIndexPointer(instance, 1u);
+                NativeModule.DeleteVectorIndexPointer(m_Instance, 1u);
                 m_Instance = null;
             }
             GC.KeepAlive(this);
