@@ -6,7 +6,7 @@ using Xunit;
 
 public class AnnIndexTests
 {
-    static byte[] Floats(params float[] p) => MemoryMarshal.AsBytes(p.AsSpan()).ToArray();
+    static byte[] Floats(params float[] values) => MemoryMarshal.AsBytes(values.AsSpan()).ToArray();
 
     static int[] Vids(AnnIndex index, int num, params float[] query) => index.Search(Floats(query), num).Select(r => r.VID).ToArray();
 
